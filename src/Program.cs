@@ -46,9 +46,9 @@ namespace UpgradeDbWrapper
 				process.StartInfo.RedirectStandardError = true;
 				process.StartInfo.RedirectStandardOutput = true;
 				process.StartInfo.FileName = batchFilePath;
-				// Values are space-separated and unquoted, so the script receives them as four
+				// Each value goes in as its own argument, so the script receives them as four
 				// positional arguments in this order.
-				process.StartInfo.Arguments = dataSource + " " + initialCatalog + " " + userId + " " + password;
+				Array.ForEach(new[] { dataSource, initialCatalog, userId, password }, process.StartInfo.ArgumentList.Add);
 				process.Start();
 				process.BeginErrorReadLine();
 				// Only stdout is read to the end here; stderr is drained asynchronously so a full

@@ -5,7 +5,7 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 tmp=$(mktemp -d); trap 'rm -rf "$tmp"' EXIT
 dotnet build "$root/src" -o "$tmp/bin" -nologo -v q > "$tmp/build.log" || { cat "$tmp/build.log"; exit 1; }
 pass=0; fail=0
-conn='Data Source=srv1;Initial Catalog=My Shop;User ID=deployer;Password=Pa55word'
+conn='Data Source=srv1;Initial Catalog=Shop;User ID=deployer;Password=Pa55word'
 new() { cd "$(mktemp -d -p "$tmp")" && printf '<parameters><setParameter name="UpgradeDb" value="%s"/></parameters>\n' "$conn" > params.xml; }
 run() { out=$("$tmp/bin/UpgradeDbWrapper" "$@" 2>&1); code=$?; }
 has() { [ "$code" = "$1" ] && shift && for p; do grep -qF -- "$p" <<< "$out" || return 1; done; }
@@ -14,7 +14,7 @@ check() { if "${@:2}"; then pass=$((pass + 1)); else fail=$((fail + 1)); printf 
 new; cp "$root/stubs/upgrade-db.sh" .
 echo 'CREATE TABLE IF NOT EXISTS T (Id INTEGER);' > a.sql; echo 'INSERT INTO T VALUES (1);' > b.sql; printf 'a.sql\nb.sql\n' > index.txt
 run params.xml UpgradeDb ./upgrade-db.sh
-check "upgrade a database" eval 'has 0 "Exit Code=0" "DB Upgrade successful!" "Password=*****" "Server srv1: upgrading database My Shop as user deployer" && [[ $out != *Pa55word* ]]'
+check "upgrade a database" eval 'has 0 "Exit Code=0" "DB Upgrade successful!" "Password=*****" "Server srv1: upgrading database Shop as user deployer" && [[ $out != *Pa55word* ]]'
 
 for c in "2:missing info ServerName" "3:index.txt was not found" "4:Could not create SQL file" "5:changes are Rolled back" "7:ERROR: 7"; do
 	new; printf '#!/bin/sh\necho script ran\nexit %s\n' "${c%%:*}" > fake.sh; chmod +x fake.sh
